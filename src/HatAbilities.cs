@@ -102,7 +102,7 @@ namespace CosmeticBuffs
         {
             // Extra stamina is only granted below 0.9, and the cooldown is spent only when it is
             // granted.
-            if(localPlayer.data.extraStamina < 0.9) 
+            if(localPlayer.data.extraStamina < 0.9f) 
             {
                 localPlayer.AddExtraStamina(0.25f);
                 cd[0] = cdMax;

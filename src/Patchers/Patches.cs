@@ -146,4 +146,45 @@ namespace CosmeticBuffs.Patchers
             }
         }
     }
+
+    [HarmonyPatch(typeof(Item))]
+    internal class ItemPatches
+    {
+        [HarmonyPatch("Interact")]
+        [HarmonyPostfix]
+        private static void LauncherPatch(Item __instance)
+        {
+            // A rope launcher gets one more use each time it is taken up.
+            if (__instance.name.StartsWith("RopeShooter")) __instance.totalUses++;
+        }
+    }
+
+    internal class BotPatches
+    {
+        [HarmonyPatch(typeof(Mob), "TargetValid")]
+        [HarmonyPostfix]
+        private static void MobTargetPatch(Character target, ref bool __result)
+        {
+            if (target == Character.localCharacter) __result = false;
+        }
+
+        [HarmonyPatch(typeof(MushroomZombie), "SetCurrentTarget")]
+        [HarmonyPrefix]
+        private static bool ZombieTargetPatch(Character target)
+        {
+            // Returning false skips the original, so the wearer never becomes the zombie's target.
+            return target != Character.localCharacter;
+        }
+    }
+
+    [HarmonyPatch(typeof(CharacterData))]
+    internal class DataPatches
+    {
+        [HarmonyPatch("SetPetrify")]
+        [HarmonyPrefix]
+        private static bool NoPetrifyPatch(CharacterData __instance)
+        {
+            return __instance != Character.localCharacter.data;
+        }
+    }
 }
