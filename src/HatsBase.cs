@@ -73,7 +73,6 @@ public abstract class HatAbility : HatBase
                     {
                         uiCD[i].fill.enabled = true;
                         uiCD[i].empty.enabled = true;
-                        once = true;
                     }
                     if (cd[i] > 0)
                     {
@@ -108,6 +107,7 @@ public abstract class HatAbility : HatBase
                     }
                 }
             }
+            once = true;
         } else {
             // While the player is a ghost, the icons are hidden and all cooldowns are zeroed,
             // once.

@@ -104,11 +104,12 @@ public class AbilityHatTests : World
     public void TheGoatHatsDashFromEachSlotWhenGroundedAndMoving(string hatName, int slots, float dash)
     {
         Character me = Wear(hatName);
-        me.data.worldMovementInput = new Vector3(0.5f, 0, 0);
+        me.data.worldMovementInput = new Vector3(0.5f, 0, 0.5f);
+        me.data.isGrounded = false;
         Press();
         Assert.Equal(Vector3.zero, me.addedForce);
 
-        me.data.worldMovementInput = new Vector3(0.5f, 0, 0.5f);
+        me.data.isGrounded = true;
         Press(slots + 1);
         Assert.Equal(new Vector3(0.5f * dash, -250, 0.5f * dash) * slots, me.addedForce);
         Assert.Equal(slots, Bars().Count);

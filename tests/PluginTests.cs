@@ -38,6 +38,7 @@ public class PluginTests : World
         using Process example = Process.Start(start);
         string output = example.StandardOutput.ReadToEnd();
         example.WaitForExit();
+        Directory.Delete(folder, true);
 
         Assert.Contains("X pressed", output);
         Assert.Contains("data.extraStamina: 0 -> 0.25", output);
@@ -115,7 +116,7 @@ public class PluginTests : World
     [Fact]
     public void AGhostsBarsAreHiddenAndItsCooldownsZeroedUntilItLives()
     {
-        Character me = Wear("ScoutmasterHat");
+        Character me = Wear("NumberOne");
         Press();
         me.IsGhost = true;
         PlayerLoop.RunFrame(0.02f);
@@ -125,6 +126,6 @@ public class PluginTests : World
         PlayerLoop.RunFrame(0.02f);
         Assert.All(Bars(), bar => Assert.True(bar.fill.enabled && bar.empty.enabled));
         Assert.Equal(0, Cooling());
-        Assert.Equal(2, Played("sound Ready"));
+        Assert.Equal(3, Played("sound Ready"));
     }
 }
