@@ -15,9 +15,9 @@ namespace BepInEx
     [System.AttributeUsage(System.AttributeTargets.Class)]
     public class BepInPlugin : System.Attribute
     {
-        public BepInPlugin(string GUID, string Name, string Version)
+        public BepInPlugin(string guid, string name, string version)
         {
-            this.GUID = GUID;
+            GUID = guid;
         }
 
         public string GUID { get; }
@@ -26,7 +26,7 @@ namespace BepInEx
     [System.AttributeUsage(System.AttributeTargets.Class, AllowMultiple = true)]
     public class BepInDependency : System.Attribute
     {
-        public BepInDependency(string DependencyGUID) { }
+        public BepInDependency(string dependencyGuid) { }
     }
 
     public abstract class BaseUnityPlugin : MonoBehaviour
