@@ -195,7 +195,7 @@ namespace UnityEngine
 
     public class MonoBehaviour : Behaviour
     {
-        public void Invoke(string methodName, float time) => PlayerLoop.Schedule(this, () => PlayerLoop.Call(this, methodName), time, 0);
+        public void Invoke(string methodName, float time) => InvokeRepeating(methodName, time, 0);
 
         public void InvokeRepeating(string methodName, float time, float repeatRate) => PlayerLoop.Schedule(this, () => PlayerLoop.Call(this, methodName), time, repeatRate);
     }
