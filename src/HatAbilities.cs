@@ -919,8 +919,7 @@ namespace CosmeticBuffs
             // Depends on the order of GUI children; a change in that order breaks this lookup.
             Transform sv = GUIManager.instance.transform.GetChild(0).GetChild(1);
 
-            sv.GetChild(1).GetComponent<Image>().color = new Color(0.15f, 0.075f, 0.125f, 1f);
-            // Both lines set the same image, so only the second color takes effect.
+            sv.GetChild(0).GetComponent<Image>().color = new Color(0.15f, 0.075f, 0.125f, 1f);
             sv.GetChild(1).GetComponent<Image>().color = new Color(0.35f, 0.215f, 0.35f, 1f);
 
             GUIManager.instance.StartNumb();

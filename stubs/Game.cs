@@ -237,7 +237,7 @@ public class GUIManager : MonoBehaviour
 
     /// <summary>
     /// For the host: the GUI tree the plug-in walks. Five first children down to the icons, whose
-    /// fourth, the campfire icon, is off; the HUD's second child holds an image second, its fifth is
+    /// fourth, the campfire icon, is off; the HUD's second child holds two images, its fifth is
     /// the item-use bar.
     /// </summary>
     public static GUIManager Create()
@@ -250,7 +250,7 @@ public class GUIManager : MonoBehaviour
 
         Transform hud = root.transform.GetChild(0);
         Transform vignette = Child(hud, "Vignette");
-        Child(vignette, "Frame");
+        Child(vignette, "Frame", typeof(Image));
         Child(vignette, "Image", typeof(Image));
         instance.heatSVFX = Child(hud, "Heat SVFX", typeof(ScreenVFX)).GetComponent<ScreenVFX>();
         instance.heatSVFX.enabled = false;
