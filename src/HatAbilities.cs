@@ -1,8 +1,6 @@
-using HarmonyLib;
 using Peak.Afflictions;
 using Photon.Pun;
 using System;
-using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,4 +1,3 @@
-using System;
 using System.Reflection;
 using BepInEx;
 using BepInEx.Logging;
@@ -8,10 +7,6 @@ using PEAKLib.Items.UnityEditor;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using HarmonyLib;
-using Collider = UnityEngine.Collider;
-using UnityEngine.UI;
-using BepInEx.Configuration;
-using UnityEngine.EventSystems;
 using CosmeticBuffs.Patchers;
 
 namespace CosmeticBuffs;

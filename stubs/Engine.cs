@@ -1,6 +1,6 @@
-// Stand-in for the game engine (UnityEngine, UnityEngine.UI, UnityEngine.SceneManagement,
-// UnityEngine.EventSystems). It is not the engine: it holds only what the plug-in calls, plus the
-// player loop and key presses that the host's part needs to run frames.
+// Stand-in for the game engine (UnityEngine, UnityEngine.UI, UnityEngine.SceneManagement). It is
+// not the engine: it holds only what the plug-in calls, plus the player loop and key presses that
+// the host's part needs to run frames.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -381,10 +381,4 @@ namespace UnityEngine.UI
         public float fillAmount = 1f;
         public Color color = new(1, 1, 1, 1);
     }
-}
-
-namespace UnityEngine.EventSystems
-{
-    /// <summary>Present so that the plug-in's using of this namespace resolves.</summary>
-    public class EventSystem : MonoBehaviour { }
 }

@@ -1,7 +1,6 @@
 using HarmonyLib;
 using Peak.Afflictions;
 using TMPro;
-using UnityEngine;
 
 namespace CosmeticBuffs.Patchers
 {
