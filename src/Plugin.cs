@@ -179,7 +179,7 @@ public class Plugin : BaseUnityPlugin
                         // before done is set, so at most one of them is active between Airport
                         // visits.
                         MethodInfo original19 = typeof(CharacterAfflictions).GetMethod("AddStatus", BindingFlags.Instance | BindingFlags.Public);
-                        MethodInfo patch19 = typeof(CosmeticBuffs.Patchers.AfflictionPatches).GetMethod("LessColdPatch", BindingFlags.NonPublic | BindingFlags.Static);
+                        MethodInfo patch19 = typeof(AfflictionPatches).GetMethod("LessColdPatch", BindingFlags.NonPublic | BindingFlags.Static);
                         harmony.Patch(original19, prefix: new HarmonyMethod(patch19));
                         done = true;
                         break;
