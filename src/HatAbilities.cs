@@ -555,8 +555,8 @@ namespace CosmeticBuffs
 
         public void FixedUpdate()
         {
-            // After the single revive the cooldown is held at 10 forever, so the bar stays used.
-            if (AlreadyUsed) cd[0] = 10;
+            // After the single revive the cooldown is held at cdMax forever, so the bar stays used.
+            if (AlreadyUsed) cd[0] = cdMax;
 
             // If no poison was added for 120 seconds, 0.0125 poison is removed every 2 seconds.
             if (redTime <= 0 &&
