@@ -625,21 +625,21 @@ namespace CosmeticBuffs
         {
             Transform cam = MainCamera.instance.transform;
             // Hits past 100 are dropped.
-            RaycastHit[] array = new RaycastHit[100];
+            RaycastHit[] hits = new RaycastHit[100];
 
             float closest = 1000f;
 
-            int num = Physics.SphereCastNonAlloc(cam.position + cam.forward, 0.5f, cam.forward, array, 2f,
+            int hitCount = Physics.SphereCastNonAlloc(cam.position + cam.forward, 0.5f, cam.forward, hits, 2f,
                 HelperFunctions.GetMask(HelperFunctions.LayerType.AllPhysical), QueryTriggerInteraction.Collide);
 
-            for (int i = 0; i < num; i++)
+            for (int i = 0; i < hitCount; i++)
             {
-                RaycastHit hit2 = array[i];
-                IInteractible component = hit2.collider.GetComponentInParent<IInteractible>();
+                RaycastHit hit = hits[i];
+                IInteractible component = hit.collider.GetComponentInParent<IInteractible>();
 
-                if (hit2.distance <= closest && component is CharacterInteractible target && target.character != localPlayer)
+                if (hit.distance <= closest && component is CharacterInteractible target && target.character != localPlayer)
                 {
-                    closest = hit2.distance;
+                    closest = hit.distance;
                     result = component;
                     return true;
                 }
